@@ -1,8 +1,6 @@
 using MyApp.Application.Abstractions.Dtos;
 using MyApp.Application.Features.ArticleFeatures.Projections;
-using MyApp.Application.Features.ArticleFeatures.Specifications;
 using MyApp.Application.Features.TipusIvaFeatures.Projections;
-using MyApp.Application.Features.TipusIvaFeatures.Specifications;
 using MyApp.Common.Services;
 using MyApp.OfertesVentaFormStd.Plugin.Commands.Add;
 using MyApp.OfertesVentaFormStd.Plugin.Commands.Edit;
@@ -11,14 +9,12 @@ using MyApp.OfertesVentaFormStd.Plugin.Facade;
 using MyApp.OfertesVentaFormStd.Plugin.Models;
 using MyApp.OfertesVentaFormStd.Plugin.Projections;
 using MyApp.OfertesVentaFormStd.Plugin.Queries.GetAll;
-using MyApp.BlazorServer.Abstractions.ViewControllers;
 using MyApp.UiInteractions.UiStates.FormStates.Contract;
 using MyApp.UiInteractions.UiStates.FormStates.States;
 using Microsoft.AspNetCore.Components;
 using MyApp.Common.Enums;
 using DevExpress.Blazor;
 using MyApp.Common.Wrapper;
-using MyApp.Facade.UI.Messages;
 using MyApp.Common.Data.Models;
 using Microsoft.Extensions.Localization;
 
@@ -162,10 +158,10 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Controllers
             await _formStateContext.ModelDirtyActionAsync();
         }
         /// <summary>
-        /// Saving needs both the state context's permission and a document still in draft
-        /// (Esborrany). An approved document or any other state blocks it.
+        /// Saving needs both the state context's permission and a document still pending
+        /// (Pendent). An approved document or any other state blocks it.
         /// </summary>
-        public bool GetCanSave() => _formStateContext.CanSave && RootModel.Estat == EstatsDocumentEnum.Esborrany;
+        public bool GetCanSave() => _formStateContext.CanSave && RootModel.Estat == EstatsDocumentEnum.Pendent;
         protected async Task<Result<int>> AltaNouModelHandlerAsync()
         {
             var response = await _formFacade.AltaArticleAsync(EditModel);

@@ -1,10 +1,8 @@
 using MyApp.Common.Data.Models;
 using MyApp.Common.Enums;
-using MyApp.Common.Helpers.Strings;
 using MyApp.Common.Services;
 using MyApp.OfertesVentaFormStd.Plugin.Controllers.Contract;
 using MyApp.OfertesVentaFormStd.Plugin.Facade;
-using MyApp.OfertesVentaFormStd.Plugin.Helpers;
 using MyApp.OfertesVentaFormStd.Plugin.Models;
 using MyApp.OfertesVentaFormStd.Plugin.Projections;
 using MyApp.UiInteractions.UiStates.GridStates.Contract;
@@ -16,7 +14,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
-using MyApp.Facade.UI.Messages;
 
 namespace MyApp.OfertesVentaFormStd.Plugin.Controllers
 {
@@ -141,9 +138,9 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Controllers
 
         public bool CanNewRecord()
         {
-            // New lines are allowed only for a saved document in draft state with at least one
+            // New lines are allowed only for a saved document in pending state with at least one
             // primary key value.
-            if (RootModel == null || RootModel.OfertaVentaPkeysDto == null || RootModel.OfertaVentaPkeysDto.GetPksArray().Count() == 0 || RootModel.Estat != EstatsDocumentEnum.Esborrany)
+            if (RootModel == null || RootModel.OfertaVentaPkeysDto == null || RootModel.OfertaVentaPkeysDto.GetPksArray().Count() == 0 || RootModel.Estat != EstatsDocumentEnum.Pendent)
                 return false;
             else
                 return true;
@@ -170,9 +167,9 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Controllers
             }
         }
         /// <summary>
-        /// Deletion needs a saved document, meaning KeyDoc is not 0, that is still in draft.
+        /// Deletion needs a saved document, meaning KeyDoc is not 0, that is still pending.
         /// </summary>
-        public bool CanDeleteRecord() => RootModel?.OfertaVentaPkeysDto != null && RootModel.OfertaVentaPkeysDto.KeyDoc != 0 && RootModel.Estat == EstatsDocumentEnum.Esborrany;
+        public bool CanDeleteRecord() => RootModel?.OfertaVentaPkeysDto != null && RootModel.OfertaVentaPkeysDto.KeyDoc != 0 && RootModel.Estat == EstatsDocumentEnum.Pendent;
 
         public async Task DeleteRecordAsync(object model)
         {

@@ -1,5 +1,4 @@
 using DevExpress.Blazor;
-using DevExpress.Utils.Serializing;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;
@@ -9,7 +8,6 @@ using MyApp.Application.Features.MagatzemFeatures.Projections;
 using MyApp.Application.Features.MonedaCanviFeatures.Projections;
 using MyApp.Application.Features.MonedaFeatures.Projections;
 using MyApp.Application.Features.SessioFeatures.Projections;
-using MyApp.Application.Infrastructure.Auth;
 using MyApp.Common;
 using MyApp.Common.Data.Models;
 using MyApp.Common.Data.Projections;
@@ -22,6 +20,7 @@ using MyApp.OfertesVentaFormStd.Plugin.Commands.AddAlbara;
 using MyApp.OfertesVentaFormStd.Plugin.Commands.AddComanda;
 using MyApp.OfertesVentaFormStd.Plugin.Commands.AddFactura;
 using MyApp.OfertesVentaFormStd.Plugin.Commands.Edit;
+using MyApp.OfertesVentaFormStd.Plugin.Controllers.Contract;
 using MyApp.OfertesVentaFormStd.Plugin.Facade;
 using MyApp.OfertesVentaFormStd.Plugin.Models;
 using MyApp.OfertesVentaFormStd.Plugin.Projections;
@@ -138,8 +137,8 @@ public partial class OfertaVentaFormController : IOfertaVentaFormController, IDi
         // The id is stored before the action so that the clone path, which takes no key, can read
         // it from _documentId.
         _documentId = id;
-        if (popupFormAction == FormAction.New) await SetNouModelStateAsync();
-        if (popupFormAction == FormAction.Edit) await SetEditRecordStateAsync(id);
+        if (popupFormAction == FormAction.Create) await SetNouModelStateAsync();
+        if (popupFormAction == FormAction.Update) await SetEditRecordStateAsync(id);
         if (popupFormAction == FormAction.Clone) await SetCloneRecordStateAsync();
     }
 

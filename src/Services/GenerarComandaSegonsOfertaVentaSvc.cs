@@ -15,7 +15,7 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Services
     /// <list type="bullet">
     ///   <item>Stored procedure: <c>TRS_OFEVEN_PEDVEN(@KEYDOC, @DATATREBALL, OUT KEYDOC, OUT RIG)</c></item>
     ///   <item>Input:  @KEYDOC, @DATATREBALL</item>
-    ///   <item>Output: KEYDOC, RIG (parameters present, discarded by caller)</item>
+    ///   <item>Output: OUTKEYDOC, RIG (parameters present, discarded by caller)</item>
     /// </list>
     /// </remarks>
     public class GenerarComandaSegonsOfertaVentaSvc : IGenerarComandaSegonsOfertaVentaSvc
@@ -62,9 +62,11 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Services
                 // OUT parameters are defined as FbParameter objects and added to the
                 // parameter list so EF Core can bind output values.
                 // ---------------------------------------------------------------
+                // The OUT key has a name of its own: FirebirdClient refuses two parameters named
+                // KEYDOC, and fills OUT parameters by position.
                 var outKeyDocParam = new FbParameter
                 {
-                    ParameterName = "KEYDOC",
+                    ParameterName = "OUTKEYDOC",
                     FbDbType = FbDbType.Integer,
                     Direction = ParameterDirection.Output
                 };

@@ -1,10 +1,7 @@
 using FluentValidation;
 using Microsoft.Extensions.Localization;
-using MyApp.Common.Constants;
 using MyApp.Common.Enums;
-using MyApp.OfertesVentaSharedStd.Validators;
 using MyApp.OfertesVentaFormStd.Plugin.Projections;
-using MyApp.OfertesVentaFormStd.Plugin.Translations;
 using MyApp.Application.App.Translations;
 
 namespace MyApp.OfertesVentaFormStd.Plugin.Validators;
@@ -66,7 +63,7 @@ public class OfertaVentaArticleModelValidator
 {
   /// <summary>
   /// The serial/lot number is required only when an article code is set and the type is not
-  /// TipusSerialEnum.Cap. The ±1 rule applies only to NumSerie articles that already have a number,
+  /// TipusSerialEnum.NoGestionar. The ±1 rule applies only to NumSerie articles that already have a number,
   /// so a blank number reports only the missing field. The non-zero check and the ±1 check both
   /// target Quantitat2, so 0 on a serial article fails only the non-zero rule.
   /// </summary>
@@ -80,7 +77,7 @@ public class OfertaVentaArticleModelValidator
     // NumSerieLot
     RuleFor(request => request.NumSerieLot).Must(x => !string.IsNullOrWhiteSpace(x))
       .When(x => !string.IsNullOrWhiteSpace(x.CodiArticle) &&
-        x.TipusSerial != TipusSerialEnum.Cap)
+        x.TipusSerial != TipusSerialEnum.NoGestionar)
         .WithMessage(x => gLocalizer["Camp obligatori!"]);
 
     // Quantitat
