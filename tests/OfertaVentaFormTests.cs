@@ -13,13 +13,6 @@ namespace Tests;
 public class OfertaVentaFormTests : TestHost
 {
     private static readonly Guid Oferta1 = Guid.Parse("6f1c2a3e-0001-4a5b-9c8d-000000000001");
-    private readonly List<(string Text, AdsToastLevel Level)> _toasts = new();
-
-    public OfertaVentaFormTests()
-    {
-        Get<IAdsToastService>().OnShow += (text, level) => _toasts.Add((text, level));
-    }
-
     [Fact]
     public void NewQuote_OpensWithPageStatusExerciseSeriesFirstWarehouseAndWorkDate()
     {
@@ -73,7 +66,7 @@ public class OfertaVentaFormTests : TestHost
         var (page, ctl) = Open("/ofertes_venta_form/");
         await ctl.OnSelectedClientEventHandlerAsync(new ClientMinimalRes { CodiEmpresa = 1, CodiClient = 1 });
         await page.Find("form").SubmitAsync();
-        page.WaitForAssertion(() => Assert.Contains(_toasts, t => t.Level == AdsToastLevel.Success));
+        page.WaitForAssertion(() => Assert.Contains(Toasts, t => t.Level == AdsToastLevel.Success));
         Assert.Equal(3, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM OFERTA_VENTA")));
         Assert.EndsWith($"/ofertes_venta_form/{ctl.EditModel!.Id}", Navigation.Uri);
         Assert.Equal(3, Convert.ToInt32(Scalar($"SELECT CODIOFERTA FROM OFERTA_VENTA WHERE ID = '{ctl.EditModel.Id}'")));
@@ -84,7 +77,7 @@ public class OfertaVentaFormTests : TestHost
     {
         var (page, _) = Open("/ofertes_venta_form/");
         await page.Find("form").SubmitAsync();
-        Assert.Contains(("Registre invàlid, revisa els camps!", AdsToastLevel.Warning), _toasts);
+        Assert.Contains(("Registre invàlid, revisa els camps!", AdsToastLevel.Warning), Toasts);
         Assert.Contains("Camp obligatori!", page.Markup);
         Assert.Equal(2, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM OFERTA_VENTA")));
     }
@@ -97,7 +90,7 @@ public class OfertaVentaFormTests : TestHost
         ctl.EditModel!.Referencia = "REF-EDITADA";
         page.WaitForAssertion(() => Assert.True(ctl.GetCanSave()));
         await page.Find("form").SubmitAsync();
-        page.WaitForAssertion(() => Assert.Contains(_toasts, t => t.Level == AdsToastLevel.Success));
+        page.WaitForAssertion(() => Assert.Contains(Toasts, t => t.Level == AdsToastLevel.Success));
         Assert.Equal("REF-EDITADA", Scalar($"SELECT REFERENCIA FROM OFERTA_VENTA WHERE ID = '{Oferta1}'"));
         Assert.Equal(2, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM OFERTA_VENTA")));
     }
@@ -108,7 +101,7 @@ public class OfertaVentaFormTests : TestHost
         var (page, ctl) = Open($"/ofertes_venta_form/{Oferta1}?clone=true", Oferta1);
         Assert.Equal((0, Guid.Empty), (ctl.EditModel!.KeyDoc, ctl.EditModel.Id));
         await page.Find("form").SubmitAsync();
-        page.WaitForAssertion(() => Assert.Contains(_toasts, t => t.Level == AdsToastLevel.Success));
+        page.WaitForAssertion(() => Assert.Contains(Toasts, t => t.Level == AdsToastLevel.Success));
         Assert.NotEqual(Oferta1, ctl.EditModel.Id);
         Assert.Equal(Scalar($"SELECT CODICLIENT FROM OFERTA_VENTA WHERE ID = '{Oferta1}'"),
                      Scalar($"SELECT CODICLIENT FROM OFERTA_VENTA WHERE ID = '{ctl.EditModel.Id}'"));

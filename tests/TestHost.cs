@@ -3,6 +3,7 @@ using FirebirdSql.Data.FirebirdClient;
 using FirebirdSql.Data.Isql;
 using Host;
 using Microsoft.AspNetCore.Components;
+using MyApp.Common.Services;
 using MyApp.OfertesVentaFormStd.Plugin.Components;
 using MyApp.OfertesVentaFormStd.Plugin.Controllers.Contract;
 using MyApp.OfertesVentaFormStd.Plugin.Pages;
@@ -48,7 +49,11 @@ public abstract class TestHost : BunitContext
         Services.AddSingleton<IConfiguration>(configuration);
         Services.AddLogging();
         Services.AddHostServices(configuration);
+        Get<IAdsToastService>().OnShow += (text, level) => Toasts.Add((text, level));
     }
+
+    /// <summary>The toasts the page has shown.</summary>
+    protected readonly List<(string Text, AdsToastLevel Level)> Toasts = new();
 
     protected (IRenderedComponent<OfertaVentaFormView> Page, IOfertaVentaFormController Controller) Open(string url, Guid id = default)
     {
@@ -84,7 +89,7 @@ public abstract class TestHost : BunitContext
     private static string FindRoot()
     {
         var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!File.Exists(Path.Combine(dir!.FullName, "OfertesVenta.sln"))) dir = dir.Parent;
+        while (!File.Exists(Path.Combine(dir!.FullName, "OfertesVenta.slnx"))) dir = dir.Parent;
         return dir.FullName;
     }
 }
