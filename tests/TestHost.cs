@@ -60,9 +60,9 @@ public abstract class TestHost : BunitContext
         Navigation.NavigateTo(url);
         var page = Render<OfertaVentaFormView>(p => p.Add(x => x.Id, id));
         var form = page.FindComponent<OfertaVentaForm>();
-        // The mask is the model's last step; a stored quote then turns clean (no save).
+        // The mask is the model's last step; a stored quote then turns clean (no save) and shows its extra parts.
         var ctl = form.Instance.FormController;
-        page.WaitForAssertion(() => Assert.True(ctl.DecimalsImportMask != null && (id == default || url.Contains("clone") || !ctl.GetCanSave())), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.True(ctl.DecimalsImportMask != null && (id == default || url.Contains("clone") || (!ctl.GetCanSave() && page.FindAll("#extra-info").Count > 0))), TimeSpan.FromSeconds(10));
         return (page, ctl);
     }
 
