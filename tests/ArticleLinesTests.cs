@@ -53,12 +53,15 @@ public class ArticleLinesTests : TestHost
     {
         Open1();
         await page.Find(".ads-btn-nou").ClickAsync(new());
+        await Pick(1, "1");
+        page.WaitForAssertion(() => Assert.Equal(21m, In(4)));
+        // The article's VAT type (3) replaces the one picked, with its percentages.
         await Pick(0, "ART005");
         Assert.Equal(("Llibre tècnic", 24m), (page.Find(".dxbl-popup input.ads-text-box").GetAttribute("value"), In(1)));
-        await Pick(1, "3");
-        Assert.Equal(4m, In(4));
+        page.WaitForAssertion(() => Assert.Equal(4m, In(4)), Wait);
         await Save(4);
         Assert.Equal("ART005", Scalar("SELECT CODIARTICLE FROM OFERTA_VENTA_ARTICLE WHERE KEYDOC = 1 AND LINIA = 4"));
+        Assert.Equal("4.0000/0.5000", Scalar("SELECT PERCENTIVA || '/' || PERCENTRECARREC FROM OFERTA_VENTA_ARTICLE WHERE KEYDOC = 1 AND LINIA = 4"));
         Assert.Equal(("TOTAL: 1323.50", 1565.53m), (Total, Db("TOTALAMBDIVISA")));
     }
 

@@ -21,7 +21,7 @@ public class OfertaVentaFormTests : TestHost
         Assert.Equal((2026, "A"), (ctl.EditModel!.CodiExercici, ctl.EditModel.CodiSerie));
         Assert.Equal(new DateTime(2026, 12, 14), ctl.EditModel.Data);
         Assert.Equal(EstatsDocumentEnum.Pendent, ctl.EditModel.Estat);
-        Assert.Contains("1 - Pendent", page.Markup);
+        page.WaitForAssertion(() => Assert.Contains("1 - Pendent", page.Markup));
     }
 
     [Fact]
@@ -92,6 +92,11 @@ public class OfertaVentaFormTests : TestHost
         await page.Find("form").SubmitAsync();
         page.WaitForAssertion(() => Assert.Contains(Toasts, t => t.Level == AdsToastLevel.Success));
         Assert.Equal("REF-EDITADA", Scalar($"SELECT REFERENCIA FROM OFERTA_VENTA WHERE ID = '{Oferta1}'"));
+        // The reloaded quote turns dirty again on a later change, and that change saves too.
+        ctl.EditModel!.Referencia = "REF-2";
+        page.WaitForAssertion(() => Assert.True(ctl.GetCanSave()));
+        await page.Find("form").SubmitAsync();
+        page.WaitForAssertion(() => Assert.Equal("REF-2", Scalar($"SELECT REFERENCIA FROM OFERTA_VENTA WHERE ID = '{Oferta1}'")));
         Assert.Equal(2, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM OFERTA_VENTA")));
     }
 

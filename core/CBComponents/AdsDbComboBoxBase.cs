@@ -33,7 +33,8 @@ public abstract class AdsDbComboBoxBase<TEntity, TRes, TValue> : ComponentBase w
     {
         var filter = Filter;
         if (Equals(filter, _loadedFilter)) return;
-        _loadedFilter = filter;
+        // The previous filter's rows go first, so a Value changed meanwhile finds no item among them.
+        (_loadedFilter, Items) = (filter, []);
         using var ctx = DbCtxFactory.CreateCtx();
         var items = await Query(ctx.SetAsNoTracking<TEntity>()).ToListAsync();
         if (Equals(filter, _loadedFilter)) Items = items;

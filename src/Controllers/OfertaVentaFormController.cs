@@ -241,9 +241,8 @@ public partial class OfertaVentaFormController : IOfertaVentaFormController, IDi
         // client or currency has been picked.
         RootModel = new(response.Data.OfertaVentaPkeysDto, response.Data.Estat, EditModel!.CodiEmpresa, EditModel!.CodiMagatzem, _selMoneda!.DecimalPreu, _selMoneda!.DecimalImport);
 
-        // The reloaded model gets no PropertyChanged handler, so later edits to it do not reach
-        // ModelDirtyActionAsync.
         EditModel = await _formFacade.InitEditModelAsync(response.Data.Id);
+        EditModel.PropertyChanged += OnViewModelPropertyChangedEventHandler;
 
         // As a full page the form navigates to the new record's URL; as a popup it stays in place.
         if (!ShowAsPopup)
@@ -443,6 +442,7 @@ public partial class OfertaVentaFormController : IOfertaVentaFormController, IDi
     private async Task RefreshModelsAsync()
     {
         EditModel = await _formFacade.InitEditModelAsync(EditModel!.Id);
+        EditModel.PropertyChanged += OnViewModelPropertyChangedEventHandler;
         // Reuses the current _selMoneda, so it must have been set earlier by an edit load, a
         // client pick or a currency pick.
         RootModel = new(new(EditModel.KeyDoc), EditModel.Estat, EditModel.CodiEmpresa, EditModel.CodiMagatzem, _selMoneda!.DecimalPreu, _selMoneda!.DecimalImport);
