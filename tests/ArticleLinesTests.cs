@@ -13,7 +13,6 @@ namespace Tests;
 public class ArticleLinesTests : TestHost
 {
     private static readonly Guid Id1 = Guid.Parse("6f1c2a3e-0001-4a5b-9c8d-000000000001");
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
     private IRenderedComponent<OfertaVentaFormView> page = null!;
 
     private void Open1(int rows = 3)
@@ -22,14 +21,14 @@ public class ArticleLinesTests : TestHost
         Rows(rows);
     }
 
-    private void Rows(int n) => page.WaitForAssertion(() => Assert.Equal(n, page.FindAll(".ads-article-grid tbody tr").Count), Wait);
+    private void Rows(int n) => page.WaitForAssertion(() => Assert.Equal(n, page.FindAll(".ads-article-grid tbody tr").Count));
     private decimal Db(string col) => Convert.ToDecimal(Scalar($"SELECT {col} FROM OFERTA_VENTA WHERE KEYDOC = 1"));
     private string Total => page.Find(".dxbl-grid-summary").TextContent;
     private decimal In(int i) => decimal.Parse(page.FindAll(".dxbl-popup input.ads-spin-edit")[i].GetAttribute("value")!, CultureInfo.InvariantCulture);
 
     private async Task Pick(int i, string value)
     {
-        page.WaitForAssertion(() => Assert.NotNull(page.FindAll(".dxbl-popup select")[i].QuerySelector($"option[value='{value}']")), Wait);
+        page.WaitForAssertion(() => Assert.NotNull(page.FindAll(".dxbl-popup select")[i].QuerySelector($"option[value='{value}']")));
         await page.FindAll(".dxbl-popup select")[i].ChangeAsync(value);
     }
 
@@ -58,7 +57,7 @@ public class ArticleLinesTests : TestHost
         // The article's VAT type (3) replaces the one picked, with its percentages.
         await Pick(0, "ART005");
         Assert.Equal(("Llibre tècnic", 24m), (page.Find(".dxbl-popup input.ads-text-box").GetAttribute("value"), In(1)));
-        page.WaitForAssertion(() => Assert.Equal(4m, In(4)), Wait);
+        page.WaitForAssertion(() => Assert.Equal(4m, In(4)));
         await Save(4);
         Assert.Equal("ART005", Scalar("SELECT CODIARTICLE FROM OFERTA_VENTA_ARTICLE WHERE KEYDOC = 1 AND LINIA = 4"));
         Assert.Equal("4.0000/0.5000", Scalar("SELECT PERCENTIVA || '/' || PERCENTRECARREC FROM OFERTA_VENTA_ARTICLE WHERE KEYDOC = 1 AND LINIA = 4"));
@@ -70,7 +69,7 @@ public class ArticleLinesTests : TestHost
     {
         Open1();
         await page.FindAll(".ads-btn-edit")[0].ClickAsync(new());
-        page.WaitForAssertion(() => Assert.Equal(10m, In(0)), Wait);
+        page.WaitForAssertion(() => Assert.Equal(10m, In(0)));
         await page.Find(".dxbl-popup input.ads-spin-edit").ChangeAsync("12");
         await Save(3);
         Assert.Equal(12m, Convert.ToDecimal(Scalar("SELECT QUANTITAT2 FROM OFERTA_VENTA_ARTICLE WHERE KEYDOC = 1 AND LINIA = 1")));

@@ -17,7 +17,7 @@ public class GenerarDocumentsTests : TestHost
     {
         var (page, ctl) = Open($"/ofertes_venta_form/{Oferta1}", Oferta1);
         await page.Find("button[title='Gen. comanda']").ClickAsync(new());
-        page.WaitForAssertion(() => Assert.Equal(EstatsDocumentEnum.Aprovat, ctl.EditModel!.Estat), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.Equal(EstatsDocumentEnum.Aprovat, ctl.EditModel!.Estat));
         Assert.Equal(AdsToastLevel.Success, Toasts.Last().Level);
         Assert.True(page.Find("button[title='Gen. albarà']").HasAttribute("disabled"));
         Assert.Equal(3, Count("SELECT COUNT(*) FROM COMANDA_VENTA_ARTICLE A JOIN RELACIO R ON R.DKEYDOC = A.KEYDOC WHERE R.OKEYDOC = 1"));
@@ -34,7 +34,7 @@ public class GenerarDocumentsTests : TestHost
     {
         var (page, ctl) = Open($"/ofertes_venta_form/{Oferta2}", Oferta2);
         await page.Find("button[title='Gen. albarà']").ClickAsync(new());
-        page.WaitForAssertion(() => Assert.Equal(EstatsDocumentEnum.Aprovat, ctl.EditModel!.Estat), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.Equal(EstatsDocumentEnum.Aprovat, ctl.EditModel!.Estat));
         Assert.Equal(2, Count("SELECT COUNT(*) FROM ALBARA_VENTA_ARTICLE A JOIN RELACIO R ON R.DKEYDOC = A.KEYDOC WHERE R.OKEYDOC = 2"));
         Assert.Equal(2, Count("SELECT ESTAT FROM OFERTA_VENTA WHERE KEYDOC = 2"));
     }
@@ -44,7 +44,7 @@ public class GenerarDocumentsTests : TestHost
     {
         var (page, ctl) = Open($"/ofertes_venta_form/{Oferta1}", Oferta1);
         await page.Find("button[title='Gen. factura']").ClickAsync(new());
-        page.WaitForAssertion(() => Assert.True(ctl.GetFacturarPopup()), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.True(ctl.GetFacturarPopup()));
         Assert.Equal(new DateTime(2026, 12, 14), ctl.DataFacturacio);
         Assert.Equal(0, Count("SELECT COUNT(*) FROM FACTURA_VENTA"));
 

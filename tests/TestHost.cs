@@ -46,7 +46,7 @@ public abstract class TestHost : BunitContext
                 ["Sessio:DataTreball"] = "2026-12-14",
             })
             .Build();
-        // Every WaitFor waits as long as Open does: a cold first run renders slowly.
+        // Every WaitFor waits up to 10 s: a cold first run renders slowly.
         DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         Services.AddSingleton<IConfiguration>(configuration);
         Services.AddLogging();
@@ -64,7 +64,7 @@ public abstract class TestHost : BunitContext
         var form = page.FindComponent<OfertaVentaForm>();
         // The mask is the model's last step; a stored quote then turns clean (no save) and shows its extra parts.
         var ctl = form.Instance.FormController;
-        page.WaitForAssertion(() => Assert.True(ctl.DecimalsImportMask != null && page.FindAll("form").Count > 0 && (id == default || url.Contains("clone") || (!ctl.GetCanSave() && page.FindAll("#extra-info").Count > 0))), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.True(ctl.DecimalsImportMask != null && page.FindAll("form").Count > 0 && (id == default || url.Contains("clone") || (!ctl.GetCanSave() && page.FindAll("#extra-info").Count > 0))));
         return (page, ctl);
     }
 
