@@ -70,6 +70,9 @@ public class OfertaVentaFormTests : TestHost
         Assert.Equal(3, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM OFERTA_VENTA")));
         Assert.EndsWith($"/ofertes_venta_form/{ctl.EditModel!.Id}", Navigation.Uri);
         Assert.Equal(3, Convert.ToInt32(Scalar($"SELECT CODIOFERTA FROM OFERTA_VENTA WHERE ID = '{ctl.EditModel.Id}'")));
+        // The stored quote turns dirty on a later change.
+        ctl.EditModel.Referencia = "REF-2";
+        page.WaitForAssertion(() => Assert.True(ctl.GetCanSave()));
     }
 
     [Fact]
@@ -80,6 +83,13 @@ public class OfertaVentaFormTests : TestHost
         Assert.Contains(("Registre invàlid, revisa els camps!", AdsToastLevel.Warning), Toasts);
         Assert.Contains("Camp obligatori!", page.Markup);
         Assert.Equal(2, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM OFERTA_VENTA")));
+        // Filled in with no client or currency pick, it saves with the quote's own currency.
+        var (page2, ctl) = Open("/ofertes_venta_form/");
+        var m = ctl.EditModel!;
+        (m.CodiClient, m.CodiMoneda, m.CodiFormaPago, m.CodiRepresentant, m.CodiCreditor) = (1, "EUR", "CON", 1, 1);
+        await page2.Find("form").SubmitAsync();
+        page2.WaitForAssertion(() => Assert.Contains(Toasts, t => t.Level == AdsToastLevel.Success));
+        Assert.Equal(3, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM OFERTA_VENTA")));
     }
 
     [Fact]

@@ -272,8 +272,8 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Controllers
             EditModel.PreuCostMig = articleExtraInfo.PreuCostMig;
             EditModel.DescompteEspecial = articleExtraInfo.DescompteEspecial;
             EditModel.DescompteProntoPago = articleExtraInfo.DescompteProntoPago;
-            // Only the tax type code is copied here; PercentIva and PercentRecarrec are set only
-            // by OnSelectedTipusIvaEventHandler.
+            // Only the tax type code is copied here; PercentIva and PercentRecarrec are set by
+            // OnSelectedTipusIvaEventHandler, which the tax type combo raises when this code changes.
             EditModel.CodiTipusIva = articleExtraInfo.CodiTipusIva;
             EditModel.TipusSerial = articleExtraInfo.TipusSerial;
             #endregion

@@ -237,8 +237,9 @@ public partial class OfertaVentaFormController : IOfertaVentaFormController, IDi
     {
         var response = await _formFacade.AltaNouAlbaraAsync(EditModel!);
         if (!response.Succeeded) return await Result<int>.FailAsync(0, response.Messages.FirstOrDefault());
-        // RootModel is built before the reload and uses _selMoneda. That value is set only after a
-        // client or currency has been picked.
+        // RootModel is built before the reload and uses _selMoneda, which a client or currency pick
+        // sets; without one it is the model's own currency.
+        _selMoneda ??= await _formFacade.ObtenirMonedaAsync(EditModel!.CodiMoneda);
         RootModel = new(response.Data.OfertaVentaPkeysDto, response.Data.Estat, EditModel!.CodiEmpresa, EditModel!.CodiMagatzem, _selMoneda!.DecimalPreu, _selMoneda!.DecimalImport);
 
         EditModel = await _formFacade.InitEditModelAsync(response.Data.Id);
@@ -443,8 +444,8 @@ public partial class OfertaVentaFormController : IOfertaVentaFormController, IDi
     {
         EditModel = await _formFacade.InitEditModelAsync(EditModel!.Id);
         EditModel.PropertyChanged += OnViewModelPropertyChangedEventHandler;
-        // Reuses the current _selMoneda, so it must have been set earlier by an edit load, a
-        // client pick or a currency pick.
+        // Reuses the current _selMoneda, so it must have been set earlier by an edit load, a new
+        // quote's save, a client pick or a currency pick.
         RootModel = new(new(EditModel.KeyDoc), EditModel.Estat, EditModel.CodiEmpresa, EditModel.CodiMagatzem, _selMoneda!.DecimalPreu, _selMoneda!.DecimalImport);
     }
 

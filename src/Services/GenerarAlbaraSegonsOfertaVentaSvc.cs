@@ -45,10 +45,9 @@ public class GenerarAlbaraSegonsOfertaVentaSvc : IGenerarAlbaraSegonsOfertaVenta
         };
         // The two output parameters are passed in but never read, so only the affected-row count
         // is returned. The output key has a name of its own: FirebirdClient refuses two
-        // parameters named KEYDOC, and fills outputs by position. KEYDOC goes in as SmallInt, so
-        // it must fit in 16 bits.
+        // parameters named KEYDOC, and fills outputs by position.
         result = await ctx.ExecuteSqlRawAsync("EXECUTE PROCEDURE TRS_OFEVEN_ALBVEN(@KEYDOC, @DATATREBALL)",
-                new FbParameter { ParameterName = "KEYDOC", FbDbType = FbDbType.SmallInt, Direction = System.Data.ParameterDirection.Input, Value = keyDoc },
+                new FbParameter { ParameterName = "KEYDOC", FbDbType = FbDbType.Integer, Direction = System.Data.ParameterDirection.Input, Value = keyDoc },
                 new FbParameter{ ParameterName = "DATATREBALL", FbDbType = FbDbType.Date, Direction = System.Data.ParameterDirection.Input, Value = dataTreball },
                 outKeyDocParam, outRigParam);
                 

@@ -87,7 +87,7 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Services
                         new FbParameter
                         {
                             ParameterName = "KEYDOC",
-                            FbDbType      = FbDbType.SmallInt,
+                            FbDbType      = FbDbType.Integer,
                             Direction     = ParameterDirection.Input,
                             Value         = keyDoc
                         },
