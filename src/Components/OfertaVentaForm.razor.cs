@@ -79,13 +79,13 @@ public class OfertaVentaForm : OfertaVentaFormBase
         builder.CloseComponent();
 
         builder.OpenComponent<AdsMessagePopup>(28);
-        builder.AddAttribute(29, "Visible", GetMostrarReportAlbaraPopup());
+        builder.AddAttribute(29, "Visible", GetMostrarReportOfertaPopup());
         builder.AddAttribute(30, "Width", "250px");
         builder.AddAttribute(31, "HeaderText", FormController.ShowTrad("Info."));
         builder.AddAttribute(32, "PrimaryText", FormController.ShowTrad("Si"));
         builder.AddAttribute(33, "SecondaryText", FormController.ShowTrad("No"));
-        builder.AddAttribute(34, "OnClickPrimary", EventCallback.Factory.Create<bool>(this, FormController.OnAcceptMostrarReportAlbaraClickAsync));
-        builder.AddAttribute(35, "OnClickSecondary", EventCallback.Factory.Create<bool>(this, FormController.OnRejectMostrarReportAlbaraClick));
+        builder.AddAttribute(34, "OnClickPrimary", EventCallback.Factory.Create<bool>(this, FormController.OnAcceptMostrarReportOfertaClickAsync));
+        builder.AddAttribute(35, "OnClickSecondary", EventCallback.Factory.Create<bool>(this, FormController.OnRejectMostrarReportOfertaClick));
         builder.AddAttribute(36, "ChildContent", (RenderFragment)(b => AddFormLayout(b, BuildTipusImpresioContent)));
         builder.CloseComponent();
 

@@ -40,7 +40,7 @@ public class OfertaVentaFormBase : ComponentBase, IDisposable
         if (!FormController.GetMessagePopupVisible()) NavigationManager.NavigateTo("/");
     }
 
-    protected bool GetMostrarReportAlbaraPopup() => FormController.ConfirmarMostrarReportOfertaPopupVisible;
+    protected bool GetMostrarReportOfertaPopup() => FormController.ConfirmarMostrarReportOfertaPopupVisible;
 
     /// <summary>The report of the document type and KeyDocs the controller set when printing was accepted.</summary>
     protected Task<XtraReport> GetReportAsync() =>

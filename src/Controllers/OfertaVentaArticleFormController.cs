@@ -63,10 +63,10 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Controllers
         /// Throws if any dependency is missing, because every later call uses these services
         /// without null checks.
         /// </summary>
-        public OfertaVentaArticleFormController(IAdsToastService adsToastService, IOfertaVentaArticleFormFacade albaraVentaArticleFormFacade, IStringLocalizer<OfertaVentaStdPlugin> appTrad, IFormStateWrapperFactory formStateWrapperFactory)
+        public OfertaVentaArticleFormController(IAdsToastService adsToastService, IOfertaVentaArticleFormFacade ofertaVentaArticleFormFacade, IStringLocalizer<OfertaVentaStdPlugin> appTrad, IFormStateWrapperFactory formStateWrapperFactory)
         {
             _adsToastService = adsToastService ?? throw new Exception("ToastService not ijected");
-            _formFacade = albaraVentaArticleFormFacade ?? throw new Exception("FormFacade not ijected");
+            _formFacade = ofertaVentaArticleFormFacade ?? throw new Exception("FormFacade not ijected");
             _appTrad = appTrad ?? throw new Exception("AppTrad not ijected");
             _formStateContext = formStateWrapperFactory?.Create() ?? throw new Exception("StateWrapperFactory not ijected");
             #region "State delegates"
@@ -87,7 +87,7 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Controllers
             return RootModel?.Estat == EstatsDocumentEnum.Aprovat;
         }
 
-        public async Task InitPopupFormAsync(OfertaVentaRootModel rootModel, bool showPopupForm, FormAction popupFormAction, OfertaVentaArticlePkeysDto albaraVentaArticlePkeys, EventCallback popupFormIsClosed)
+        public async Task InitPopupFormAsync(OfertaVentaRootModel rootModel, bool showPopupForm, FormAction popupFormAction, OfertaVentaArticlePkeysDto ofertaVentaArticlePkeys, EventCallback popupFormIsClosed)
         {
             RootModel = rootModel;
             _showPopupForm = showPopupForm;
@@ -97,7 +97,7 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Controllers
             if (popupFormAction == FormAction.Insert)
                 await SetNouModelStateAsync();
             if (popupFormAction == FormAction.Update)
-                await SetEditRecordStateAsync(albaraVentaArticlePkeys);
+                await SetEditRecordStateAsync(ofertaVentaArticlePkeys);
 
             // Builds a numeric display mask from the document's decimal settings, for example
             // DecimalPreu = 3 gives "N3". RootModel must not be null here.

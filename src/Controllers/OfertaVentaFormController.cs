@@ -235,7 +235,7 @@ public partial class OfertaVentaFormController : IOfertaVentaFormController, IDi
 
     private async Task<Result<int>> AltaNouModelHandlerAsync()
     {
-        var response = await _formFacade.AltaNouAlbaraAsync(EditModel!);
+        var response = await _formFacade.AltaNovaOfertaAsync(EditModel!);
         if (!response.Succeeded) return await Result<int>.FailAsync(0, response.Messages.FirstOrDefault());
         // RootModel is built before the reload and uses _selMoneda, which a client or currency pick
         // sets; without one it is the model's own currency.
@@ -379,7 +379,7 @@ public partial class OfertaVentaFormController : IOfertaVentaFormController, IDi
         _adsToastService.ShowToast(toastModel.ResultDescription, toastModel.AdsToastLevel);
     }
 
-    public async Task OnAcceptMostrarReportAlbaraClickAsync()
+    public async Task OnAcceptMostrarReportOfertaClickAsync()
     {
         ConfirmarMostrarReportOfertaPopupVisible = false;
         _tipusDocument = TipusDocumentEnum.ReliscOferta;
@@ -387,7 +387,7 @@ public partial class OfertaVentaFormController : IOfertaVentaFormController, IDi
         MostrarReportVisible = true;
     }
 
-    public void OnRejectMostrarReportAlbaraClick() => ConfirmarMostrarReportOfertaPopupVisible = false;
+    public void OnRejectMostrarReportOfertaClick() => ConfirmarMostrarReportOfertaPopupVisible = false;
 
     public bool GetCanGenerarComanda() => (EditModel!.Estat == EstatsDocumentEnum.Pendent);
 

@@ -21,9 +21,9 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Facade;
 public interface IOfertaVentaFormFacade : IFacade
 {
     /// <summary>
-    /// Despite its name, this saves a new quote and returns the add-command response.
+    /// Saves a new quote and returns the add-command response.
     /// </summary>
-    Task<Result<OfertaVentaAddCmdResponse>> AltaNouAlbaraAsync(OfertaVentaModel model);
+    Task<Result<OfertaVentaAddCmdResponse>> AltaNovaOfertaAsync(OfertaVentaModel model);
     Task<Result<OfertaVentaEditCmdResponse>> SaveExistentModelAsync(OfertaVentaModel model);
     Task<SessioDto> GetSessioAsync();
     /// <summary>

@@ -22,7 +22,7 @@ public class OfertaVentaFormFacade(IMediator mediator, ISessioInfoService sessio
 {
     private SessioDto Sessio => sessioInfoService.GetSessio();
 
-    public Task<Result<OfertaVentaAddCmdResponse>> AltaNouAlbaraAsync(OfertaVentaModel model) => mediator.Send(new OfertaVentaAddCmd(model));
+    public Task<Result<OfertaVentaAddCmdResponse>> AltaNovaOfertaAsync(OfertaVentaModel model) => mediator.Send(new OfertaVentaAddCmd(model));
 
     public Task<Result<OfertaVentaEditCmdResponse>> SaveExistentModelAsync(OfertaVentaModel model) => mediator.Send(new OfertaVentaEditCmd(model));
 

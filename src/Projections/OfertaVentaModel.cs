@@ -51,12 +51,12 @@ public class OfertaVentaModel : BaseModel
     private string dir2Envio = string.Empty;
     private string codiPaisEnvio = string.Empty;
     private string codiPostalEnvio = string.Empty;
-    private string poblacionEnvio = string.Empty;
+    private string poblacioEnvio = string.Empty;
     private string provinciaEnvio = string.Empty;
     private int codiModalitatIva;
     private decimal importBrut;
     private decimal descompteEspecial;
-    private decimal totalDesompteEspecial;
+    private decimal totalDescompteEspecial;
     private decimal descompteProntoPago;
     private decimal totalDescompteProntoPago;
     private decimal sumaBases;
@@ -71,7 +71,7 @@ public class OfertaVentaModel : BaseModel
     private decimal importBrutAmbDivisa;
     private decimal descompteEspecialAmbDivisa;
     private decimal descompteProntoPagoAmbDivisa;
-    private decimal sumaBasesAmdDivisa;
+    private decimal sumaBasesAmbDivisa;
     private decimal sumaIvaAmbDivisa;
     private decimal sumaRecarrecAmbDivisa;
     private decimal portsAmbDivisa;
@@ -142,11 +142,7 @@ public class OfertaVentaModel : BaseModel
 
     public string CodiPostalEnvio { get => codiPostalEnvio; set => SetField(ref codiPostalEnvio, value, nameof(CodiPostalEnvio)); }
 
-    /// <summary>
-    /// The property and its backing field are spelled differently, and the change notice uses the
-    /// property name.
-    /// </summary>
-    public string PoblacioEnvio { get => poblacionEnvio; set => SetField(ref poblacionEnvio, value, nameof(PoblacioEnvio)); }
+    public string PoblacioEnvio { get => poblacioEnvio; set => SetField(ref poblacioEnvio, value, nameof(PoblacioEnvio)); }
 
     public string ProvinciaEnvio { get => provinciaEnvio; set => SetField(ref provinciaEnvio, value, nameof(ProvinciaEnvio)); }
 
@@ -156,11 +152,7 @@ public class OfertaVentaModel : BaseModel
 
     public decimal DescompteEspecial { get => descompteEspecial; set => SetField(ref descompteEspecial, value, nameof(DescompteEspecial)); }
 
-    /// <summary>
-    /// The backing field name has a letter missing, but notifications use TotalDescompteEspecial,
-    /// which is the name bindings see.
-    /// </summary>
-    public decimal TotalDescompteEspecial { get => totalDesompteEspecial; set => SetField(ref totalDesompteEspecial, value, nameof(TotalDescompteEspecial)); }
+    public decimal TotalDescompteEspecial { get => totalDescompteEspecial; set => SetField(ref totalDescompteEspecial, value, nameof(TotalDescompteEspecial)); }
 
     public decimal DescompteProntoPago { get => descompteProntoPago; set => SetField(ref descompteProntoPago, value, nameof(DescompteProntoPago)); }
 
@@ -190,10 +182,7 @@ public class OfertaVentaModel : BaseModel
 
     public decimal DescompteProntoPagoAmbDivisa { get => descompteProntoPagoAmbDivisa; set => SetField(ref descompteProntoPagoAmbDivisa, value, nameof(DescompteProntoPagoAmbDivisa)); }
 
-    /// <summary>
-    /// The backing field is spelled Amd while the property and its notification use Amb.
-    /// </summary>
-    public decimal SumaBasesAmbDivisa { get => sumaBasesAmdDivisa; set => SetField(ref sumaBasesAmdDivisa, value, nameof(SumaBasesAmbDivisa)); }
+    public decimal SumaBasesAmbDivisa { get => sumaBasesAmbDivisa; set => SetField(ref sumaBasesAmbDivisa, value, nameof(SumaBasesAmbDivisa)); }
 
     public decimal SumaIvaAmbDivisa { get => sumaIvaAmbDivisa; set => SetField(ref sumaIvaAmbDivisa, value, nameof(SumaIvaAmbDivisa)); }
 

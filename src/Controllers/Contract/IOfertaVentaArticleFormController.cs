@@ -17,7 +17,7 @@ public interface IOfertaVentaArticleFormController : IDisposable
     OfertaVentaRootModel? RootModel { get; set; }
     string? DecimalsPreuMask { get; set; }
     string? DecimalsImportMask { get; set; }
-    Task InitPopupFormAsync(OfertaVentaRootModel rootModel, bool showPopupForm, FormAction popupFormAction, OfertaVentaArticlePkeysDto albaraVentaArticlePkeys, EventCallback popupFormIsClosed);
+    Task InitPopupFormAsync(OfertaVentaRootModel rootModel, bool showPopupForm, FormAction popupFormAction, OfertaVentaArticlePkeysDto ofertaVentaArticlePkeys, EventCallback popupFormIsClosed);
     bool GetIsReadOnly();
     bool GetPopupVisible();
     bool GetMessagePopupVisible();

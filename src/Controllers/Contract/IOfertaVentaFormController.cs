@@ -45,8 +45,8 @@ public interface IOfertaVentaFormController
     Task OnSelectedAdrecaEnvioEventHandlerAsync(ClientAdrecaMinimalRes? clientAdreca);
     Task ShowHideImportsFlyoutAsync();
     void FlyoutExtraInfoClosed(FlyoutClosedEventArgs args);
-    Task OnAcceptMostrarReportAlbaraClickAsync();
-    void OnRejectMostrarReportAlbaraClick();
+    Task OnAcceptMostrarReportOfertaClickAsync();
+    void OnRejectMostrarReportOfertaClick();
     TipusDocumentEnum GetTipusDocumentReport();
     IList<int> GetKeyDocsReport();
     bool GetCanGenerarComanda();
