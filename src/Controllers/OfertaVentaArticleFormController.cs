@@ -166,17 +166,17 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Controllers
         {
             var response = await _formFacade.AltaArticleAsync(EditModel);
             if (!response.Succeeded)
-                return await Result<int>.FailAsync(-0, response.Messages.FirstOrDefault());
+                return await Result<int>.FailAsync(0, response.Messages.FirstOrDefault());
 
-            return await Result<int>.SuccessAsync(+1, response.Messages.FirstOrDefault());
+            return await Result<int>.SuccessAsync(1, response.Messages.FirstOrDefault());
         }
         protected async Task<Result<int>> SaveExistentModelHandlerAsync()
         {
             var response = await _formFacade.SaveExistentModelAsync(EditModel);
             if (!response.Succeeded)
-                return await Result<int>.FailAsync(-0, response.Messages.FirstOrDefault());
+                return await Result<int>.FailAsync(0, response.Messages.FirstOrDefault());
 
-            return await Result<int>.SuccessAsync(+1, response.Messages.FirstOrDefault());
+            return await Result<int>.SuccessAsync(1, response.Messages.FirstOrDefault());
         }
         public async Task HandleValidSubmitAsync()
         {
@@ -184,7 +184,7 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Controllers
                 return;
             // The save handler is picked on each submit, so a model created as new is inserted and
             // an existing one is updated.
-            _formStateContext.SaveModelAsyncDelegate = _formStateContext.IsNewModel ? AltaNouModelHandlerAsync : SaveExistentModelHandlerAsync; ;
+            _formStateContext.SaveModelAsyncDelegate = _formStateContext.IsNewModel ? AltaNouModelHandlerAsync : SaveExistentModelHandlerAsync;
             await _formStateContext.SaveCloseModelActionAsync();
 
         }

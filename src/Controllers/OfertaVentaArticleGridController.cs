@@ -266,11 +266,11 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Controllers
             }
         }
 
-        private void SetFocusedPage(int lastPage)
+        private void SetFocusedPage(int pageIndex)
         {
             // The page change is wrapped in BeginUpdate/EndUpdate so the grid redraws only once.
             GridRef.BeginUpdate();
-            GridRef.PageIndex = lastPage;
+            GridRef.PageIndex = pageIndex;
             GridRef.EndUpdate();
         }
 

@@ -55,7 +55,7 @@ public class GenerarAlbaraSegonsOfertaVentaSvc : IGenerarAlbaraSegonsOfertaVenta
         // A count of -1 is squared to 1, so callers see success as positive.
         if (result == -1) result *= result;
         await tx.CommitAsync();
-        return await Task.FromResult(result);
+        return result;
       }
       catch (DbUpdateException ex1)
       {
@@ -66,13 +66,13 @@ public class GenerarAlbaraSegonsOfertaVentaSvc : IGenerarAlbaraSegonsOfertaVenta
         if (result == -335544336)
           throw new FBDeadlockException(ex1.Message);
 
-        return await Task.FromResult(result);
+        return result;
       }
       catch (FbException ex2)
       {
           result = -1 * ex2.ErrorCode;
           await tx.RollbackAsync();
-          return await Task.FromResult(result);
+          return result;
       }
 
     }

@@ -108,7 +108,7 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Services
                     result *= result;
 
                 await tx.CommitAsync();
-                return await Task.FromResult(result);
+                return result;
             }
             catch (DbUpdateException ex)
             {
@@ -123,7 +123,7 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Services
                 if (result == -335544336)
                     throw new FBDeadlockException(ex.Message);
 
-                return await Task.FromResult(result);
+                return result;
             }
             catch (FbException ex)
             {
@@ -131,7 +131,7 @@ namespace MyApp.OfertesVentaFormStd.Plugin.Services
                 // negative result.
                 result = -1 * ex.ErrorCode;
                 await tx.RollbackAsync();
-                return await Task.FromResult(result);
+                return result;
             }
 
         }
