@@ -9,22 +9,22 @@ using MyApp.OfertesVentaFormStd.Plugin.Projections;
 
 namespace Tests;
 
-/// <summary>Jobs 9 and 14–17: the article lines of a stored quote, through its page.</summary>
+/// <summary>The article lines of a stored quote, through its page.</summary>
 public class ArticleLinesTests : TestHost
 {
-    private static readonly Guid Id1 = Guid.Parse("6f1c2a3e-0001-4a5b-9c8d-000000000001");
+    private static readonly Guid Oferta1 = Guid.Parse("6f1c2a3e-0001-4a5b-9c8d-000000000001");
     private IRenderedComponent<OfertaVentaFormView> page = null!;
 
-    private void Open1(int rows = 3)
+    private void OpenOferta1(int rows = 3)
     {
-        page = Open($"/ofertes_venta_form/{Id1}", Id1).Page;
+        page = Open($"/ofertes_venta_form/{Oferta1}", Oferta1).Page;
         Rows(rows);
     }
 
     private void Rows(int n) => page.WaitForAssertion(() => Assert.Equal(n, page.FindAll(".ads-article-grid tbody tr").Count));
     private decimal Db(string col) => Convert.ToDecimal(Scalar($"SELECT {col} FROM OFERTA_VENTA WHERE KEYDOC = 1"));
     private string Total => page.Find(".dxbl-grid-summary").TextContent;
-    private decimal In(int i) => decimal.Parse(page.FindAll(".dxbl-popup input.ads-spin-edit")[i].GetAttribute("value")!, CultureInfo.InvariantCulture);
+    private decimal SpinValue(int i) => decimal.Parse(page.FindAll(".dxbl-popup input.ads-spin-edit")[i].GetAttribute("value")!, CultureInfo.InvariantCulture);
 
     private async Task Pick(int i, string value)
     {
@@ -40,24 +40,24 @@ public class ArticleLinesTests : TestHost
     }
 
     [Fact]
-    public void Job14_GridListsTheLinesWithTheirTotal()
+    public void GridListsTheLinesWithTheirTotal()
     {
-        Open1();
+        OpenOferta1();
         Assert.Equal("TOTAL: 1299.50", Total);
         Assert.Contains("LOT-2026-11", page.Markup);
     }
 
     [Fact]
-    public async Task Job15_NewLine_ArticleAndVatFillIn_StoredAndQuoteRecomputed()
+    public async Task NewLine_ArticleAndVatFillIn_StoredAndQuoteRecomputed()
     {
-        Open1();
+        OpenOferta1();
         await page.Find(".ads-btn-nou").ClickAsync(new());
         await Pick(1, "1");
-        page.WaitForAssertion(() => Assert.Equal(21m, In(4)));
+        page.WaitForAssertion(() => Assert.Equal(21m, SpinValue(4)));
         // The article's VAT type (3) replaces the one picked, with its percentages.
         await Pick(0, "ART005");
-        Assert.Equal(("Llibre tècnic", 24m), (page.Find(".dxbl-popup input.ads-text-box").GetAttribute("value"), In(1)));
-        page.WaitForAssertion(() => Assert.Equal(4m, In(4)));
+        Assert.Equal(("Llibre tècnic", 24m), (page.Find(".dxbl-popup input.ads-text-box").GetAttribute("value"), SpinValue(1)));
+        page.WaitForAssertion(() => Assert.Equal(4m, SpinValue(4)));
         await Save(4);
         Assert.Equal("ART005", Scalar("SELECT CODIARTICLE FROM OFERTA_VENTA_ARTICLE WHERE KEYDOC = 1 AND LINIA = 4"));
         Assert.Equal("4.0000/0.5000", Scalar("SELECT PERCENTIVA || '/' || PERCENTRECARREC FROM OFERTA_VENTA_ARTICLE WHERE KEYDOC = 1 AND LINIA = 4"));
@@ -65,11 +65,11 @@ public class ArticleLinesTests : TestHost
     }
 
     [Fact]
-    public async Task Job16_EditLineQuantity_StoredAndQuoteRecomputed()
+    public async Task EditLineQuantity_StoredAndQuoteRecomputed()
     {
-        Open1();
+        OpenOferta1();
         await page.FindAll(".ads-btn-edit")[0].ClickAsync(new());
-        page.WaitForAssertion(() => Assert.Equal(10m, In(0)));
+        page.WaitForAssertion(() => Assert.Equal(10m, SpinValue(0)));
         await page.Find(".dxbl-popup input.ads-spin-edit").ChangeAsync("12");
         await Save(3);
         Assert.Equal(12m, Convert.ToDecimal(Scalar("SELECT QUANTITAT2 FROM OFERTA_VENTA_ARTICLE WHERE KEYDOC = 1 AND LINIA = 1")));
@@ -77,9 +77,9 @@ public class ArticleLinesTests : TestHost
     }
 
     [Fact]
-    public async Task Job17_DeleteLine_AsksFirst_NoKeepsIt_YesRemovesIt()
+    public async Task DeleteLine_AsksFirst_NoKeepsIt_YesRemovesIt()
     {
-        Open1();
+        OpenOferta1();
         await page.FindAll(".ads-btn-delete")[1].ClickAsync(new());
         Assert.Contains("Està segur que vol eliminar el registre?", page.Markup);
         await page.Find(".ads-popup-secondary").ClickAsync(new());
@@ -93,9 +93,9 @@ public class ArticleLinesTests : TestHost
     }
 
     [Fact]
-    public async Task Job9_ExtraInfo_ShowsTheQuoteTotals_CloseHidesThem()
+    public async Task ExtraInfo_ShowsTheQuoteTotals_CloseHidesThem()
     {
-        Open1();
+        OpenOferta1();
         await page.Find("#extra-info").ClickAsync(new());
         page.WaitForAssertion(() => Assert.Contains(Db("TOTALAMBDIVISA").ToString("N2"), page.Find(".ads-extra-info-flyout").TextContent));
         await page.Find(".dxbl-flyout-close").ClickAsync(new());
@@ -123,7 +123,7 @@ public class ArticleLinesTests : TestHost
     public async Task GridPaging_CtrlKeysMoveBetweenPages()
     {
         Scalar("EXECUTE BLOCK AS DECLARE I INT = 4; BEGIN WHILE (I <= 44) DO BEGIN INSERT INTO OFERTA_VENTA_ARTICLE (KEYDOC, LINIA, CODIARTICLE, QUANTITAT2) VALUES (1, :I, 'ART001', 1); I = I + 1; END END");
-        Open1(20);
+        OpenOferta1(20);
         foreach (var (key, shown) in new[] { ("ArrowLeft", 1), ("ArrowRight", 2), ("End", 3), ("Home", 1) })
         {
             await page.Find(".ads-article-grid").KeyDownAsync(new KeyboardEventArgs { CtrlKey = true, Key = key });

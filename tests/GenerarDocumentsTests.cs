@@ -4,7 +4,7 @@ using MyApp.Common.Services;
 
 namespace Tests;
 
-/// <summary>Jobs 10–12: a stored quote turned into an order, a delivery note or an invoice.</summary>
+/// <summary>A stored quote turned into an order, a delivery note or an invoice.</summary>
 public class GenerarDocumentsTests : TestHost
 {
     private static readonly Guid Oferta1 = Guid.Parse("6f1c2a3e-0001-4a5b-9c8d-000000000001");
@@ -36,7 +36,7 @@ public class GenerarDocumentsTests : TestHost
         await page.Find("button[title='Gen. albarà']").ClickAsync(new());
         page.WaitForAssertion(() => Assert.Equal(EstatsDocumentEnum.Aprovat, ctl.EditModel!.Estat));
         Assert.Equal(2, Count("SELECT COUNT(*) FROM ALBARA_VENTA_ARTICLE A JOIN RELACIO R ON R.DKEYDOC = A.KEYDOC WHERE R.OKEYDOC = 2"));
-        Assert.Equal(2, Count("SELECT ESTAT FROM OFERTA_VENTA WHERE KEYDOC = 2"));
+        Assert.Equal((int)EstatsDocumentEnum.Aprovat, Count("SELECT ESTAT FROM OFERTA_VENTA WHERE KEYDOC = 2"));
     }
 
     [Fact]

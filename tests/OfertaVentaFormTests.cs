@@ -9,7 +9,7 @@ using MyApp.OfertesVentaFormStd.Plugin.Pages;
 
 namespace Tests;
 
-/// <summary>Jobs 1–8: the quote header form, through the page as the host serves it.</summary>
+/// <summary>The quote header form, through the page as the host serves it.</summary>
 public class OfertaVentaFormTests : TestHost
 {
     private static readonly Guid Oferta1 = Guid.Parse("6f1c2a3e-0001-4a5b-9c8d-000000000001");

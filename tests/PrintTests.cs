@@ -6,7 +6,7 @@ using MyApp.OfertesVentaFormStd.Plugin.Pages;
 
 namespace Tests;
 
-/// <summary>Job 13: print a quote, on screen and on the default printer.</summary>
+/// <summary>Print a quote, on screen and on the default printer.</summary>
 public class PrintTests : TestHost
 {
     [Fact]
