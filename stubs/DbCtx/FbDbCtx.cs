@@ -23,14 +23,14 @@ public class FbDbCtxWrapperFactory(string connectionString) : IDbCtxWrapperFacto
 /// <summary>One FbConnection (opened on first use) and at most one open transaction.</summary>
 public sealed class FbDbCtxWrapper : IDbCtxWrapper
 {
-    private readonly string _cs;
+    private readonly string _connectionString;
     private FbConnection? _conn;
     private FbTxWrapper? _tx;
     private bool _disposed;
 
-    public FbDbCtxWrapper(string connectionString) { Mapping.Init(); _cs = connectionString; }
+    public FbDbCtxWrapper(string connectionString) { Mapping.Init(); _connectionString = connectionString; }
 
-    private FbConnection Conn => _conn ??= new FbConnection(_cs);
+    private FbConnection Conn => _conn ??= new FbConnection(_connectionString);
     private FbTransaction? Tx => _tx is { Done: false } ? _tx.Tx : null;
 
     private async Task<FbConnection> OpenAsync()
@@ -72,14 +72,14 @@ public sealed class FbDbCtxWrapper : IDbCtxWrapper
     internal List<T> Query<T>(string sql, object? args)
     {
         if (!_disposed) return Mapping.Trim(Conn.Query<T>(sql, args, Tx).AsList());
-        using var own = new FbConnection(_cs);
+        using var own = new FbConnection(_connectionString);
         return Mapping.Trim(own.Query<T>(sql, args).AsList());
     }
 
     internal async Task<List<T>> QueryAsync<T>(string sql, object? args, CancellationToken ct)
     {
         if (!_disposed) return Mapping.Trim((await Conn.QueryAsync<T>(new CommandDefinition(sql, args, Tx, cancellationToken: ct))).AsList());
-        await using var own = new FbConnection(_cs);
+        await using var own = new FbConnection(_connectionString);
         return Mapping.Trim((await own.QueryAsync<T>(new CommandDefinition(sql, args, cancellationToken: ct))).AsList());
     }
 
@@ -118,7 +118,7 @@ internal static class Mapping
 {
     private static int _init;
     private static readonly ConcurrentDictionary<Type, string> Selects = new();
-    private static readonly ConcurrentDictionary<Type, PropertyInfo[]> Strings = new();
+    private static readonly ConcurrentDictionary<Type, PropertyInfo[]> StringProperties = new();
 
     public static void Init()
     {
@@ -140,7 +140,7 @@ internal static class Mapping
     // Firebird CHAR columns come back space-padded.
     public static List<T> Trim<T>(List<T> rows)
     {
-        var props = Strings.GetOrAdd(typeof(T), t => t == typeof(string) || t.IsValueType ? [] :
+        var props = StringProperties.GetOrAdd(typeof(T), t => t == typeof(string) || t.IsValueType ? [] :
             t.GetProperties().Where(p => p.PropertyType == typeof(string) && p.CanRead && p.CanWrite).ToArray());
         foreach (var row in rows)
             foreach (var p in props)
